@@ -16,6 +16,7 @@ using Interfaces.SetupProcedures;
 using SetupRST.DependencyInjection;
 using SetupRST.Main;
 using SetupRST.Tools;
+using SetupRST.Core;
 using System.Linq;
 
 namespace SetupRST

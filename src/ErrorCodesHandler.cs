@@ -6,6 +6,7 @@ using Interfaces.Core;
 using Localization.Languages;
 using SetupRST.Tools;
 using SetupRST.Utils;
+using SetupRST.Core;
 using Core;
 using System.Reflection;
 

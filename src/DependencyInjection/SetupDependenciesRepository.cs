@@ -203,7 +203,7 @@ namespace SetupRST.DependencyInjection
 				() => { return new DriverRepository(Logger, EmbeddedResourceExtractor, FileSystem); });
 
 			_raidSwitch = new Lazy<IRaidSwitch>(() =>
-			{ return new Core.RaidSwitch.RaidSwitch(Logger, _uefiManager.Value, FileSystem); });
+			{ return new global::Core.RaidSwitch.RaidSwitch(Logger, _uefiManager.Value, FileSystem); });
 
 			// Goes through the HardwareChecker property, so the checker and its CimHelper are
 			// built first if they are not built yet.

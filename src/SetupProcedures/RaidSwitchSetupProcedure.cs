@@ -9,7 +9,7 @@ using Interfaces.Core.RaidSwitch;
 using Interfaces.Logging;
 using Interfaces.SetupProcedures;
 using SetupRST.Core;
-using SetupRST.Core.EmbeddedResources;
+using Core.EmbeddedResources;
 
 namespace SetupRST.SetupProcedures
 {

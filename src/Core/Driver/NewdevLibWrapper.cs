@@ -1,0 +1,8 @@
+using Interfaces.Core.Driver;
+
+namespace Core.Driver
+{
+    public class NewdevLibWrapper : INativeDriverInstaller
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Interfaces.Core.SystemApi;
+using Interfaces.Logging;
+
+namespace Core.SystemApi
+{
+    public class GlobalAtomApi : IGlobalAtomApi
+    {
+        public GlobalAtomApi(ILogger logger)
+        {
+        }
+    }
+}

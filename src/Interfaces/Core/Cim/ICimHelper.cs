@@ -1,0 +1,6 @@
+namespace Interfaces.Core.Cim
+{
+    public interface ICimHelper
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Interfaces.Core.Driver
+{
+    public interface INativeDriverInstaller
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Interfaces.Core
+{
+    public interface IRebootPendingApi
+    {
+        bool IsRebootPending { get; set; }
+    }
+}

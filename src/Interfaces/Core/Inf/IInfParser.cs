@@ -1,0 +1,6 @@
+namespace Interfaces.Core.Inf
+{
+    public interface IInfParser
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Interfaces.Core.RaidSwitch
+{
+    public enum BootMode
+    {
+        Normal,
+        Safe
+    }
+}

@@ -1,0 +1,14 @@
+namespace Interfaces.Core
+{
+    public enum SetupMode
+    {
+        Default,
+        Help,
+        RaidComponents,
+        AhciComponents,
+        VmdComponents,
+        RaidSwitch,
+        RaidSwitchResult,
+        ExtractDrivers
+    }
+}

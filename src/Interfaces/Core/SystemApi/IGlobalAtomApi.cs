@@ -1,0 +1,6 @@
+namespace Interfaces.Core.SystemApi
+{
+    public interface IGlobalAtomApi
+    {
+    }
+}

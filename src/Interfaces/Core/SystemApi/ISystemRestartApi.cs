@@ -1,0 +1,7 @@
+namespace Interfaces.Core.SystemApi
+{
+    public interface ISystemRestartApi
+    {
+        void Restart();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Interfaces.Core.SystemApi
+{
+    public enum RegistryApiValueKind
+    {
+        String,
+        DWord
+    }
+}

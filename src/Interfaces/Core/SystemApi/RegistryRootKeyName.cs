@@ -1,0 +1,7 @@
+namespace Interfaces.Core.SystemApi
+{
+    public enum RegistryRootKeyName
+    {
+        LocalMachine
+    }
+}

@@ -1,0 +1,15 @@
+using Interfaces.Core;
+
+namespace Interfaces
+{
+    public interface ISetupConfig
+    {
+        SetupMode ConfiguredMode { get; set; }
+        bool IsBaseDriverInstallationScheduled { get; }
+        bool IsUiInstallationScheduled { get; }
+        string NativeLaucherPath { get; }
+        uint SafeModeReturnCode { get; }
+        ISecureDirectory SafeModeTempDirectory { get; }
+        string ExtractDriversRootPath { get; }
+    }
+}

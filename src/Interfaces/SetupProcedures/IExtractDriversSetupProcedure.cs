@@ -1,0 +1,7 @@
+namespace Interfaces.SetupProcedures
+{
+    public interface IExtractDriversSetupProcedure : ISetupProcedure
+    {
+        string DestinationRootDirectory { get; set; }
+    }
+}

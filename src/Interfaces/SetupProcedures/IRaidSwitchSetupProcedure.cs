@@ -1,0 +1,9 @@
+namespace Interfaces.SetupProcedures
+{
+    public interface IRaidSwitchSetupProcedure : ISetupProcedure
+    {
+        bool WillInstallHsa { get; set; }
+        bool WillInstallPinning { get; set; }
+        string NativeLaucherPath { get; set; }
+    }
+}

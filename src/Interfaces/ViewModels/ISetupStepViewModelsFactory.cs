@@ -1,0 +1,6 @@
+namespace Interfaces.ViewModels
+{
+    public interface ISetupStepViewModelsFactory
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace SetupRST.Tools.Logging
+{
+    public enum LogOutputField
+    {
+        LEVEL,
+        DATE_TIME,
+        MESSAGE
+    }
+}
