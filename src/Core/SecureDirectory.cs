@@ -1,24 +1,60 @@
-using System;
+using System.IO.Abstractions;
+using System.Security.AccessControl;
+using System.Security.Principal;
 using Interfaces.Core;
-using Interfaces.Core.SystemApi;
+using IFileSystem = Interfaces.Core.SystemApi.IFileSystem;
 
 namespace Core
 {
+    /// <summary>
+    /// A folder that only Administrators and SYSTEM may access (Windows ACLs).
+    /// </summary>
     public class SecureDirectory : ISecureDirectory
     {
+        private readonly IFileSystem _fileSystem;
+
+        /// <summary>
+        /// A new folder under the temporary folder.
+        /// </summary>
         public SecureDirectory(IFileSystem fileSystem)
+            : this(fileSystem, fileSystem.Path.Combine(fileSystem.Path.GetTempPath(), fileSystem.Path.GetRandomFileName()))
         {
         }
 
+        /// <summary>
+        /// Creates the folder if needed and replaces its access rules.
+        /// </summary>
         public SecureDirectory(IFileSystem fileSystem, string path)
         {
+            _fileSystem = fileSystem;
+            SecurePath = path;
+            _fileSystem.Directory.CreateDirectory(path, CreateSecurity());
         }
 
-        public string SecurePath => throw new NotImplementedException("issue 3");
+        public string SecurePath { get; }
 
+        /// <summary>
+        /// Deletes the folder; a second call does nothing.
+        /// </summary>
         public void Dispose()
         {
-            throw new NotImplementedException("issue 3");
+            if (_fileSystem.Directory.Exists(SecurePath))
+            {
+                _fileSystem.Directory.Delete(SecurePath, true);
+            }
+        }
+
+        private static DirectorySecurity CreateSecurity()
+        {
+            var security = new DirectorySecurity();
+            security.SetAccessRuleProtection(true, false);
+            foreach (var sid in new[] { WellKnownSidType.BuiltinAdministratorsSid, WellKnownSidType.LocalSystemSid })
+            {
+                security.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(sid, null), FileSystemRights.FullControl,
+                    InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.None, AccessControlType.Allow));
+            }
+
+            return security;
         }
     }
 }

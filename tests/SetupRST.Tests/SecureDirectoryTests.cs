@@ -1,0 +1,26 @@
+using System.IO.Abstractions;
+using System.Security.AccessControl;
+using System.Security.Principal;
+using Core;
+using Xunit;
+
+namespace SetupRST.Tests
+{
+    public class SecureDirectoryTests
+    {
+        [Fact]
+        public void NewTempFolderIsForAdministratorsAndSystemAndDisposesTwice()
+        {
+            var fileSystem = new MockSetupFileSystem();
+            var directory = new SecureDirectory(fileSystem);
+
+            var rules = fileSystem.Directory.GetAccessControl(directory.SecurePath).GetAccessRules(true, true, typeof(SecurityIdentifier));
+            Assert.StartsWith(fileSystem.Path.GetTempPath(), directory.SecurePath);
+            Assert.Equal(2, rules.Count);
+            directory.Dispose();
+            directory.Dispose();
+
+            Assert.False(fileSystem.Directory.Exists(directory.SecurePath));
+        }
+    }
+}
