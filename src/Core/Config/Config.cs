@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Core.CommandLine;
 using Interfaces.Core;
 
 namespace Core.Config
@@ -20,9 +22,29 @@ namespace Core.Config
         public ISecureDirectory SafeModeInstDir { get; set; }
         public string NativeLauncherPath { get; set; }
 
+        /// <summary>
+        /// Throws an AggregateException of CommandLineParserException for every rule broken:
+        /// silent mode without the EULA accepted, or noDriver together with onlyDriver.
+        /// </summary>
         public void Validate()
         {
-            throw new NotImplementedException("issue 3");
+            var errors = new List<Exception>();
+            if (SilentMode && !AcceptEula)
+            {
+                errors.Add(new CommandLineParserException(InternalErrorCode.Setup_Eula_Not_Accepted,
+                    "Silent mode requires the acceptEULA option."));
+            }
+
+            if (NoDriver && OnlyDriver)
+            {
+                errors.Add(new CommandLineParserException(InternalErrorCode.Setup_CommandLineParserError,
+                    "The noDriver and onlyDriver options exclude each other."));
+            }
+
+            if (errors.Count > 0)
+            {
+                throw new AggregateException(errors);
+            }
         }
     }
 }
