@@ -5,19 +5,40 @@ using Interfaces.Core.SystemApi;
 
 namespace Core.Inf
 {
+    /// <summary>
+    /// Serves the INF documents at the root of the loaded bundles' folders.
+    /// </summary>
     public class InfRepository : IInfRepository
     {
+        private readonly Func<string, IInfDocument> _documentFactory;
+        private readonly IFileSystem _fileSystem;
+
+        /// <summary>
+        /// The parser is not used here: each document parses its own file.
+        /// </summary>
         public InfRepository(Func<string, IInfDocument> documentFactory, IInfParser parser, IFileSystem fileSystem)
         {
+            _documentFactory = documentFactory;
+            _fileSystem = fileSystem;
         }
 
-        public IInfDocument RaidInfDocument => throw new NotImplementedException("issue 4");
-        public IInfDocument AhciInfDocument => throw new NotImplementedException("issue 4");
-        public IInfDocument VmdInfDocument => throw new NotImplementedException("issue 4");
-        public IInfDocument HsaComponentInfDocument => throw new NotImplementedException("issue 4");
-        public IInfDocument HsaExtensionInfDocument => throw new NotImplementedException("issue 4");
-        public IInfDocument PinningComponentInfDocument => throw new NotImplementedException("issue 4");
+        public IInfDocument RaidInfDocument { get; private set; }
+        public IInfDocument AhciInfDocument { get; private set; }
+        public IInfDocument VmdInfDocument { get; private set; }
+        public IInfDocument HsaComponentInfDocument { get; private set; }
+        public IInfDocument HsaExtensionInfDocument { get; private set; }
+        public IInfDocument PinningComponentInfDocument { get; private set; }
 
-        public void Load(IDriverRepository driverRepository) => throw new NotImplementedException("issue 4");
+        public void Load(IDriverRepository driverRepository)
+        {
+            VmdInfDocument = Find(driverRepository.VmdDriver, "vmd.inf");
+            AhciInfDocument = Find(driverRepository.LegacyDriver, "ahci.inf");
+            RaidInfDocument = Find(driverRepository.LegacyDriver, "raid.inf");
+            HsaComponentInfDocument = Find(driverRepository.HsaComponent, "hsacomponent.inf");
+            HsaExtensionInfDocument = Find(driverRepository.HsaExtension, "hsaextension.inf");
+            PinningComponentInfDocument = Find(driverRepository.PinningComponent, "pinning.inf");
+        }
+
+        private IInfDocument Find(IDriverBundle bundle, string infName) => _documentFactory(_fileSystem.Path.Combine(bundle.Path, infName));
     }
 }
