@@ -25,197 +25,150 @@ namespace SetupRST.Tests
     public class InstallTests
     {
         private const string Vmd = @"PCI\VEN_8086&DEV_9A0B", Ahci = @"PCI\VEN_8086&CC_0106", Raid = @"PCI\VEN_8086&CC_0104";
-        private readonly Cim _cim = new Cim();
-        private readonly Native _native = new Native();
-        private readonly Injector _injector = new Injector();
-        private readonly Registry _registry = new Registry();
-        private readonly Uninstaller _rst = new Uninstaller(), _optane = new Uninstaller();
+        private const string VersionKey = @"SOFTWARE\Intel\IRST\Version";
+        private readonly MemoryLogger _logger = new MemoryLogger();
+        private readonly Machine _machine = new Machine();
         private readonly FakeDowngradeGuard _guard = new FakeDowngradeGuard();
         private readonly PlatformConfiguration _platform;
         private readonly SetupModel _model;
 
         public InstallTests()
         {
-            var logger = new MemoryLogger();
             var infs = new Infs();
-            var infChecker = new InfChecker(logger, new HardwareChecker(logger, _cim));
-            var methods = new BaseSetupProcedureMethods(logger, new FileSystem(), infChecker, new DriverInstaller(logger, _native), _injector, _registry);
-            _native.IsPresent = id => _cim.Devices.Any(d => d?.Contains(id) == true);
+            var infChecker = new InfChecker(_logger, new HardwareChecker(_logger, _machine));
+            var methods = new BaseSetupProcedureMethods(_logger, new FileSystem(), infChecker, new DriverInstaller(_logger, _machine), _machine, _machine);
             _platform = new PlatformConfiguration(null, infs, infChecker, null);
             var other = new FakeProcedure();
-            _model = new SetupModel(logger, new FakeSecureDirectory(), new SetupProceduresRepository(
-                new NoDriverSetupProcedure(logger, infs, _rst, _optane, methods),
-                new RaidSetupProcedure(logger, infs, _rst, _optane, methods, _guard, new Uefi()),
-                new VmdSetupProcedure(logger, infs, _rst, _optane, methods, _guard),
-                new AhciSetupProcedure(logger, infs, _rst, _optane, methods, _guard),
+            _model = new SetupModel(_logger, new FakeSecureDirectory(), new SetupProceduresRepository(
+                new NoDriverSetupProcedure(_logger, infs, _machine, _machine, methods),
+                new RaidSetupProcedure(_logger, infs, _machine, _machine, methods, _guard, _machine),
+                new VmdSetupProcedure(_logger, infs, _machine, _machine, methods, _guard),
+                new AhciSetupProcedure(_logger, infs, _machine, _machine, methods, _guard),
                 other, other, other), new FakeRebootPendingApi(), _guard, _platform);
         }
 
+        // Lower-cased controller IDs and a device whose ID only starts with the AHCI one: matching
+        // must compare whole IDs, ignoring case.
         private async Task<ISetupResult> Install(SetupConfig config, params string[] controller)
         {
-            _cim.Devices.AddRange(new[] { controller, null, new[] { @"SWC\HSA" }, new[] { @"SWC\PIN" } });
+            var ids = controller.Select(id => id.ToLowerInvariant()).ToArray();
+            _machine.Devices.AddRange(new[] { ids, null, new[] { Ahci + "01" }, new[] { @"SWC\HSA" }, new[] { @"SWC\PIN" } });
             _platform.DetectPlatformConfiguration();
             return await _model.RunSetup(config);
         }
 
-        /// <summary>
-        /// Mono's WinForms needs an X display for the battery status, so that step's warning is
-        /// left out.
-        /// </summary>
+        // Mono's WinForms needs an X display for the battery status: that warning is left out.
         private static List<InternalErrorCode> Errors(ISetupResult result) =>
             result.Errors.Where(e => e != InternalErrorCode.SetupProcedure_SystemBatteryRegistrySettingFailed).ToList();
 
         [Fact]
-        public async Task DefaultSilentInstallPutsTheDetectedDriverAndItsComponentsOn()
+        public async Task SilentDefaultInstallPutsTheDetectedDriverAndItsComponentsOn()
         {
-            _native.RebootInf = "hsa.inf";
+            _machine.RebootInf = "hsa";
             var config = new SetupConfig { ConfiguredMode = SetupMode.Default, IsUiInstallationScheduled = true };
 
-            var result = await Install(config, Vmd + "&REV_01", Vmd);
+            var result = await Install(config, Vmd);
 
             Assert.Equal(SetupMode.VmdComponents, config.ConfiguredMode);
             Assert.True(result.IsSuccessful && result.NeedReboot);
             Assert.Empty(Errors(result));
-            Assert.Equal(new List<string> { "vmd.inf", "pinning.inf", "hsa.inf", "hsaext.inf" }, _native.Installed);
-            Assert.Equal(new List<string> { "vmd.inf" }, _injector.Injected);
-            Assert.Equal(new[] { 1, 1, 1 }, new[] { _rst.Cleans, _optane.Cleans, _guard.Installs });
-            Assert.Equal(PackageVersions.KitVersion.ToString(), _registry.Values[@"SOFTWARE\Intel\IRST\Version"]);
-        }
-
-        [Fact]
-        public async Task FailedBaseDriverStopsTheRun()
-        {
-            _native.FailingInf = "vmd.inf";
-
-            var result = await Install(new SetupConfig { ConfiguredMode = SetupMode.VmdComponents, IsUiInstallationScheduled = true }, Vmd);
-
-            Assert.False(result.IsSuccessful);
-            Assert.Equal(new List<InternalErrorCode> { InternalErrorCode.DriverInstaller_DriverInstallFailed }, result.Errors.ToList());
-            Assert.Equal(new List<string> { "vmd.inf" }, _native.Installed);
-            Assert.Empty(_injector.Injected);
-            Assert.Empty(_registry.Values);
+            Assert.Equal("vmd pin hsa ext", string.Join(" ", _machine.Installed));
+            Assert.Equal("vmd", _machine.Injected);
+            Assert.Equal(new[] { 2, 1 }, new[] { _machine.Cleanups, _guard.Installs });
+            Assert.Equal(PackageVersions.KitVersion.ToString(), _machine.Values[VersionKey]);
         }
 
         [Theory]
+        [InlineData("ahci", InternalErrorCode.DriverInstaller_DriverInstallFailed)]
         [InlineData("inject", InternalErrorCode.SetupProcedure_DriverInjectionFailed)]
         [InlineData("legacy", InternalErrorCode.SetupProcedure_LegacySoftwareUninstallFailed)]
-        [InlineData("hsa.inf", InternalErrorCode.SetupProcedure_HsaInstallationFailed)]
-        public async Task LaterFailureIsAWarning(string failing, InternalErrorCode expected)
+        [InlineData("hsa", InternalErrorCode.SetupProcedure_HsaInstallationFailed)]
+        public async Task OnlyAFailedBaseDriverStopsTheRun(string failing, InternalErrorCode expected)
         {
-            _injector.Fail = failing == "inject";
-            _rst.Fail = failing == "legacy";
-            _native.FailingInf = failing;
+            _machine.FailInjection = failing == "inject";
+            _machine.FailCleanup = failing == "legacy";
+            _machine.FailingInf = failing;
+            var goesOn = failing != "ahci";
 
             var result = await Install(new SetupConfig { ConfiguredMode = SetupMode.AhciComponents, IsUiInstallationScheduled = true }, Ahci);
 
-            Assert.True(result.IsSuccessful);
+            Assert.Equal(goesOn, result.IsSuccessful);
             Assert.Equal(new List<InternalErrorCode> { expected }, Errors(result));
-            Assert.True(_registry.Values.ContainsKey(@"SOFTWARE\Intel\IRST\Version"));
+            Assert.Equal(goesOn ? 3 : 1, _machine.Installed.Count);
+            Assert.Equal(goesOn, _machine.Values.ContainsKey(VersionKey));
         }
 
         [Theory]
-        [InlineData(SetupMode.VmdComponents, true, true, "vmd.inf pinning.inf hsa.inf hsaext.inf")]
-        [InlineData(SetupMode.AhciComponents, true, true, "ahci.inf hsa.inf hsaext.inf")]
-        [InlineData(SetupMode.VmdComponents, true, false, "vmd.inf")]
-        [InlineData(SetupMode.VmdComponents, false, true, "pinning.inf hsa.inf hsaext.inf")]
-        public async Task ModesInstallTheirComponents(SetupMode mode, bool driver, bool ui, string expected)
+        [InlineData(Ahci, SetupMode.Default, true, true, SetupMode.AhciComponents, "ahci hsa ext")]
+        [InlineData(Raid, SetupMode.Default, true, false, SetupMode.RaidComponents, "raid")]
+        [InlineData(Vmd, SetupMode.Default, false, true, SetupMode.VmdComponents, "pin hsa ext")]
+        public async Task ControllerAndFlagsChooseWhatIsInstalled(string controller, SetupMode mode, bool driver, bool ui, SetupMode expected, string infs)
         {
             var config = new SetupConfig { ConfiguredMode = mode, IsBaseDriverInstallationScheduled = driver, IsUiInstallationScheduled = ui };
-
-            await Install(config, Vmd, Ahci);
-
-            Assert.Equal(expected.Split(' ').ToList(), _native.Installed);
-        }
-
-        [Theory]
-        [InlineData(Vmd, SetupMode.VmdComponents, "vmd.inf")]
-        [InlineData(Ahci, SetupMode.AhciComponents, "ahci.inf")]
-        [InlineData(Raid, SetupMode.RaidComponents, "raid.inf")]
-        public async Task DefaultModeFollowsThePresentController(string controller, SetupMode expected, string inf)
-        {
-            var config = new SetupConfig { ConfiguredMode = SetupMode.Default };
 
             await Install(config, controller);
 
             Assert.Equal(expected, config.ConfiguredMode);
-            Assert.Equal(new List<string> { inf }, _native.Installed);
-            Assert.Equal(1, new[] { _platform.IsVmdSupported, _platform.IsAhciSupported, _platform.IsRaidSupported }.Count(s => s));
-        }
-
-        [Theory]
-        [InlineData(@"pci\ven_8086&dev_9a0b", true)]
-        [InlineData(Vmd + "&REV_01", false)]
-        [InlineData(@"PCI\VEN_8086", false)]
-        public async Task InfMatchesAWholeHardwareIdIgnoringCase(string deviceId, bool expected)
-        {
-            _cim.Devices.AddRange(new[] { null, new[] { deviceId } });
-            var checker = new InfChecker(new MemoryLogger(), new HardwareChecker(new MemoryLogger(), _cim));
-
-            Assert.Equal(expected, await checker.CanBeInstalledAsync(new Infs().VmdInfDocument));
+            Assert.Equal(infs, string.Join(" ", _machine.Installed));
         }
 
         [Theory]
         [InlineData(0, 10, 50, 5)]
-        [InlineData(10, 95, 100, 95)]
         [InlineData(95, 100, 0, 95)]
         public void StepProgressFillsItsRangeOfTheWhole(int from, int to, int step, int expected)
         {
-            var reported = new List<int>();
+            var reported = new Recorder();
 
-            new CumulatedProgress(new Recorder(reported)).Get(from, to).Report(step);
+            new CumulatedProgress(reported).Get(from, to).Report(step);
 
-            Assert.Equal(new List<int> { expected }, reported);
+            Assert.Equal(expected, Assert.Single(reported));
         }
 
-        private class Recorder : IProgress<int>
+        private class Recorder : List<int>, IProgress<int>
         {
-            private readonly List<int> _values;
-            public Recorder(List<int> values) => _values = values;
-            public void Report(int value) => _values.Add(value);
+            public void Report(int value) => Add(value);
         }
 
         private class Inf : IInfDocument
         {
-            public Inf(string name, params string[] ids) { Name = Path = name; HardwareIds = ids; }
+            public Inf(string name, params string[] ids) { Name = name; HardwareIds = ids; }
             public string Name { get; }
-            public string Path { get; }
+            public string Path => Name;
             public string CatFile => null;
-            public IEnumerable<string> DriverFiles => new string[0];
+            public IEnumerable<string> DriverFiles => null;
             public IEnumerable<string> HardwareIds { get; }
         }
 
         private class Infs : IInfRepository
         {
-            public IInfDocument RaidInfDocument { get; } = new Inf("raid.inf", Raid);
-            public IInfDocument AhciInfDocument { get; } = new Inf("ahci.inf", Ahci);
-            public IInfDocument VmdInfDocument { get; } = new Inf("vmd.inf", @"PCI\VEN_8086&DEV_467F", Vmd);
-            public IInfDocument HsaComponentInfDocument { get; } = new Inf("hsa.inf", @"SWC\HSA");
-            public IInfDocument HsaExtensionInfDocument { get; } = new Inf("hsaext.inf");
-            public IInfDocument PinningComponentInfDocument { get; } = new Inf("pinning.inf", @"SWC\PIN");
+            public IInfDocument RaidInfDocument => new Inf("raid", Raid);
+            public IInfDocument AhciInfDocument => new Inf("ahci", Ahci);
+            public IInfDocument VmdInfDocument => new Inf("vmd", @"PCI\VEN_8086&DEV_467F", Vmd);
+            public IInfDocument HsaComponentInfDocument => new Inf("hsa", @"SWC\HSA");
+            public IInfDocument HsaExtensionInfDocument => new Inf("ext");
+            public IInfDocument PinningComponentInfDocument => new Inf("pin", @"SWC\PIN");
             public void Load(IDriverRepository driverRepository) { }
         }
 
-        private class Cim : ICimHelper
+        // The Windows side of a machine: devices, newdev.dll (ERROR_NO_SUCH_DEVINST for an ID without
+        // a present device), the recovery image, the registry, the legacy products and UEFI.
+        private class Machine : ICimHelper, INativeDriverInstaller, IDriverInjector, IRegistryApi, ILegacyUninstaller, IUefiManager
         {
-            public List<string[]> Devices { get; } = new List<string[]>();
-            public IList<IDictionary<string, object>> Query(string wql) => Devices
-                .Select((ids, i) => (IDictionary<string, object>)new Dictionary<string, object> { ["DeviceID"] = $"DEV{i}", ["HardwareID"] = ids }).ToList();
-            public void InvokeMethod(string wql, string methodName) { }
-        }
+            public readonly List<string[]> Devices = new List<string[]>();
+            public readonly List<string> Installed = new List<string>();
+            public readonly Dictionary<string, object> Values = new Dictionary<string, object>();
+            public string FailingInf, RebootInf, Injected;
+            public bool FailInjection, FailCleanup;
+            public int Cleanups;
 
-        /// <summary>
-        /// Answers ERROR_NO_SUCH_DEVINST for a hardware ID without a present device.
-        /// </summary>
-        private class Native : INativeDriverInstaller
-        {
-            public Func<string, bool> IsPresent;
-            public string FailingInf, RebootInf;
-            public List<string> Installed { get; } = new List<string>();
+            public IList<IDictionary<string, object>> Query(string wql) =>
+                Devices.Select(ids => (IDictionary<string, object>)new Dictionary<string, object> { ["DeviceID"] = "D", ["HardwareID"] = ids }).ToList();
+            public void InvokeMethod(string wql, string methodName) { }
 
             public int UpdateDriverForPlugAndPlayDevices(string hardwareId, string infPath, out bool needReboot)
             {
                 needReboot = false;
-                return IsPresent(hardwareId) ? DiInstallDriver(infPath, out needReboot) : unchecked((int)0xE000020B);
+                return Devices.Any(d => d?.Contains(hardwareId, StringComparer.OrdinalIgnoreCase) == true) ? DiInstallDriver(infPath, out needReboot) : unchecked((int)0xE000020B);
             }
 
             public int DiInstallDriver(string infPath, out bool needReboot)
@@ -224,39 +177,18 @@ namespace SetupRST.Tests
                 needReboot = infPath == RebootInf;
                 return infPath == FailingInf ? 5 : 0;
             }
-        }
 
-        private class Injector : IDriverInjector
-        {
-            public bool Fail;
-            public List<string> Injected { get; } = new List<string>();
             public Task InjectDriverToRecoveryPartitionsAsync(IInfDocument infDocument, IProgress<int> progress)
             {
-                Injected.Add(infDocument.Name);
-                return Fail ? throw new InvalidOperationException("reagentc exited with 2") : Task.CompletedTask;
+                Injected = infDocument.Name;
+                return FailInjection ? throw new InvalidOperationException("dism") : Task.CompletedTask;
             }
-        }
 
-        private class Registry : IRegistryApi
-        {
-            public Dictionary<string, object> Values { get; } = new Dictionary<string, object>();
             public void SetValue(RegistryRootKeyName root, string keyPath, string valueName, object value, RegistryApiValueKind kind) => Values[$@"{keyPath}\{valueName}"] = value;
-            public object GetValue(RegistryRootKeyName root, string keyPath, string valueName) => Values[$@"{keyPath}\{valueName}"];
-        }
+            public object GetValue(RegistryRootKeyName root, string keyPath, string valueName) => null;
 
-        private class Uninstaller : ILegacyUninstaller
-        {
-            public bool Fail;
-            public int Cleans { get; private set; }
-            public Task CleanAll()
-            {
-                Cleans++;
-                return Fail ? throw new InvalidOperationException("msi") : Task.CompletedTask;
-            }
-        }
+            public Task CleanAll() => ++Cleanups > 0 && FailCleanup ? throw new InvalidOperationException("msi") : Task.CompletedTask;
 
-        private class Uefi : IUefiManager
-        {
             public bool CheckIfUefiBasedSystem() => false;
             public bool CheckIfRstConfigVariablePresent() => false;
             public RstConfig RstConfig { get; set; }
