@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Core.Config;
 using Core.Driver;
 using Core.Hardware;
 using Core.Inf;
@@ -22,10 +24,11 @@ using Xunit;
 
 namespace SetupRST.Tests
 {
-    public class InstallTests
+    public class InstallTests : IDisposable
     {
         private const string Vmd = @"PCI\VEN_8086&DEV_9A0B", Ahci = @"PCI\VEN_8086&CC_0106", Raid = @"PCI\VEN_8086&CC_0104";
         private const string VersionKey = @"SOFTWARE\Intel\IRST\Version";
+        private readonly string _root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         private readonly MemoryLogger _logger = new MemoryLogger();
         private readonly Machine _machine = new Machine();
         private readonly FakeDowngradeGuard _guard = new FakeDowngradeGuard();
@@ -34,12 +37,17 @@ namespace SetupRST.Tests
 
         public InstallTests()
         {
-            var infs = new Infs();
+            // The program's own INF documents, from the bundles loaded as App loads them.
+            var dependencies = new SetupDependenciesRepository(_logger, new FileSystem(), new Config(), _ => { });
+            var data = new FakeSecureDirectory { SecurePath = _root };
+            dependencies.DriverRepository.LoadBundles(data);
+            var infs = dependencies.InfRepository;
+            infs.Load(dependencies.DriverRepository);
             var infChecker = new InfChecker(_logger, new HardwareChecker(_logger, _machine));
-            var methods = new BaseSetupProcedureMethods(_logger, new FileSystem(), infChecker, new DriverInstaller(_logger, _machine), _machine, _machine);
+            var methods = new BaseSetupProcedureMethods(_logger, dependencies.FileSystem, infChecker, new DriverInstaller(_logger, _machine), _machine, _machine);
             _platform = new PlatformConfiguration(null, infs, infChecker, null);
             var other = new FakeProcedure();
-            _model = new SetupModel(_logger, new FakeSecureDirectory(), new SetupProceduresRepository(
+            _model = new SetupModel(_logger, data, new SetupProceduresRepository(
                 new NoDriverSetupProcedure(_logger, infs, _machine, _machine, methods),
                 new RaidSetupProcedure(_logger, infs, _machine, _machine, methods, _guard, _machine),
                 new VmdSetupProcedure(_logger, infs, _machine, _machine, methods, _guard),
@@ -47,12 +55,14 @@ namespace SetupRST.Tests
                 other, other, other), new FakeRebootPendingApi(), _guard, _platform);
         }
 
+        public void Dispose() => Directory.Delete(_root, true);
+
         // Lower-cased controller IDs and a device whose ID only starts with the AHCI one: matching
         // must compare whole IDs, ignoring case.
         private async Task<ISetupResult> Install(SetupConfig config, params string[] controller)
         {
             var ids = controller.Select(id => id.ToLowerInvariant()).ToArray();
-            _machine.Devices.AddRange(new[] { ids, null, new[] { Ahci + "01" }, new[] { @"SWC\HSA" }, new[] { @"SWC\PIN" } });
+            _machine.Devices.AddRange(new[] { ids, null, new[] { Ahci + "01" }, new[] { @"SWC\VEN_8086&HSA_COMPONENT" }, new[] { @"SWC\VEN_8086&PINNING" } });
             _platform.DetectPlatformConfiguration();
             return await _model.RunSetup(config);
         }
@@ -64,7 +74,7 @@ namespace SetupRST.Tests
         [Fact]
         public async Task SilentDefaultInstallPutsTheDetectedDriverAndItsComponentsOn()
         {
-            _machine.RebootInf = "hsa";
+            _machine.RebootInf = "hsacomponent.inf";
             var config = new SetupConfig { ConfiguredMode = SetupMode.Default, IsUiInstallationScheduled = true };
 
             var result = await Install(config, Vmd);
@@ -72,23 +82,23 @@ namespace SetupRST.Tests
             Assert.Equal(SetupMode.VmdComponents, config.ConfiguredMode);
             Assert.True(result.IsSuccessful && result.NeedReboot);
             Assert.Empty(Errors(result));
-            Assert.Equal("vmd pin hsa ext", string.Join(" ", _machine.Installed));
-            Assert.Equal("vmd", _machine.Injected);
+            Assert.Equal("vmd.inf pinning.inf hsacomponent.inf hsaextension.inf", string.Join(" ", _machine.Installed));
+            Assert.Equal("vmd.inf", _machine.Injected);
             Assert.Equal(new[] { 2, 1 }, new[] { _machine.Cleanups, _guard.Installs });
             Assert.Equal(PackageVersions.KitVersion.ToString(), _machine.Values[VersionKey]);
         }
 
         [Theory]
-        [InlineData("ahci", InternalErrorCode.DriverInstaller_DriverInstallFailed)]
+        [InlineData("ahci.inf", InternalErrorCode.DriverInstaller_DriverInstallFailed)]
         [InlineData("inject", InternalErrorCode.SetupProcedure_DriverInjectionFailed)]
         [InlineData("legacy", InternalErrorCode.SetupProcedure_LegacySoftwareUninstallFailed)]
-        [InlineData("hsa", InternalErrorCode.SetupProcedure_HsaInstallationFailed)]
+        [InlineData("hsacomponent.inf", InternalErrorCode.SetupProcedure_HsaInstallationFailed)]
         public async Task OnlyAFailedBaseDriverStopsTheRun(string failing, InternalErrorCode expected)
         {
             _machine.FailInjection = failing == "inject";
             _machine.FailCleanup = failing == "legacy";
             _machine.FailingInf = failing;
-            var goesOn = failing != "ahci";
+            var goesOn = failing != "ahci.inf";
 
             var result = await Install(new SetupConfig { ConfiguredMode = SetupMode.AhciComponents, IsUiInstallationScheduled = true }, Ahci);
 
@@ -99,9 +109,9 @@ namespace SetupRST.Tests
         }
 
         [Theory]
-        [InlineData(Ahci, SetupMode.Default, true, true, SetupMode.AhciComponents, "ahci hsa ext")]
-        [InlineData(Raid, SetupMode.Default, true, false, SetupMode.RaidComponents, "raid")]
-        [InlineData(Vmd, SetupMode.Default, false, true, SetupMode.VmdComponents, "pin hsa ext")]
+        [InlineData(Ahci, SetupMode.Default, true, true, SetupMode.AhciComponents, "ahci.inf hsacomponent.inf hsaextension.inf")]
+        [InlineData(Raid, SetupMode.Default, true, false, SetupMode.RaidComponents, "raid.inf")]
+        [InlineData(Vmd, SetupMode.Default, false, true, SetupMode.VmdComponents, "pinning.inf hsacomponent.inf hsaextension.inf")]
         public async Task ControllerAndFlagsChooseWhatIsInstalled(string controller, SetupMode mode, bool driver, bool ui, SetupMode expected, string infs)
         {
             var config = new SetupConfig { ConfiguredMode = mode, IsBaseDriverInstallationScheduled = driver, IsUiInstallationScheduled = ui };
@@ -129,27 +139,6 @@ namespace SetupRST.Tests
             public void Report(int value) => Add(value);
         }
 
-        private class Inf : IInfDocument
-        {
-            public Inf(string name, params string[] ids) { Name = name; HardwareIds = ids; }
-            public string Name { get; }
-            public string Path => Name;
-            public string CatFile => null;
-            public IEnumerable<string> DriverFiles => null;
-            public IEnumerable<string> HardwareIds { get; }
-        }
-
-        private class Infs : IInfRepository
-        {
-            public IInfDocument RaidInfDocument => new Inf("raid", Raid);
-            public IInfDocument AhciInfDocument => new Inf("ahci", Ahci);
-            public IInfDocument VmdInfDocument => new Inf("vmd", @"PCI\VEN_8086&DEV_467F", Vmd);
-            public IInfDocument HsaComponentInfDocument => new Inf("hsa", @"SWC\HSA");
-            public IInfDocument HsaExtensionInfDocument => new Inf("ext");
-            public IInfDocument PinningComponentInfDocument => new Inf("pin", @"SWC\PIN");
-            public void Load(IDriverRepository driverRepository) { }
-        }
-
         // The Windows side of a machine: devices, newdev.dll (ERROR_NO_SUCH_DEVINST for an ID without
         // a present device), the recovery image, the registry, the legacy products and UEFI.
         private class Machine : ICimHelper, INativeDriverInstaller, IDriverInjector, IRegistryApi, ILegacyUninstaller, IUefiManager
@@ -173,9 +162,10 @@ namespace SetupRST.Tests
 
             public int DiInstallDriver(string infPath, out bool needReboot)
             {
-                Installed.Add(infPath);
-                needReboot = infPath == RebootInf;
-                return infPath == FailingInf ? 5 : 0;
+                var name = Path.GetFileName(infPath);
+                Installed.Add(name);
+                needReboot = name == RebootInf;
+                return name == FailingInf ? 5 : 0;
             }
 
             public Task InjectDriverToRecoveryPartitionsAsync(IInfDocument infDocument, IProgress<int> progress)
