@@ -1,18 +1,39 @@
-using System;
+using System.IO;
 using System.Threading.Tasks;
+using Core.EmbeddedResources;
 using Interfaces;
 using Interfaces.Core.EmbeddedResource;
 
 namespace SetupRST.Tools
 {
+    /// <summary>
+    /// Reads the licence text from its embedded payload.
+    /// </summary>
     public class LicenseLoader : ILicenseLoader
     {
+        private readonly IEmbeddedResourceExtractor _extractor;
+
         public LicenseLoader(IEmbeddedResourceExtractor extractor)
         {
+            _extractor = extractor;
         }
 
-        public string LicenseText => throw new NotImplementedException("issue 8");
+        public string LicenseText { get; private set; }
 
-        public Task LoadLicenseAsync() => throw new NotImplementedException("issue 8");
+        /// <summary>
+        /// Reads the payload only the first time.
+        /// </summary>
+        public async Task LoadLicenseAsync()
+        {
+            if (LicenseText != null)
+            {
+                return;
+            }
+
+            using (var reader = new StreamReader(_extractor.Open(EmbeddedResource.License)))
+            {
+                LicenseText = await reader.ReadToEndAsync();
+            }
+        }
     }
 }
