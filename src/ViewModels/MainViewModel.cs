@@ -4,22 +4,51 @@ using Interfaces.ViewModels;
 
 namespace ViewModels
 {
-    public class MainViewModel : IMainViewModel
+    /// <summary>
+    /// The main window: the current step, the loading panel, and the close that ends the program.
+    /// </summary>
+    public class MainViewModel : ViewModelBase, IMainViewModel
     {
+        private readonly Action<WindowsError> _closeAction;
+        private bool _isLoadingPanelOpened = true;
+        private ISetupStepViewModel _currentStep;
+
         public MainViewModel(Action<WindowsError> closeAction)
         {
+            _closeAction = closeAction;
         }
 
+        /// <summary>
+        /// Open at start, like MainView's own default, until App has chosen the first step.
+        /// </summary>
         public bool IsLoadingPanelOpened
         {
-            get => throw new NotImplementedException("issue 8");
-            set => throw new NotImplementedException("issue 8");
+            get => _isLoadingPanelOpened;
+            set
+            {
+                _isLoadingPanelOpened = value;
+                OnPropertyChanged();
+            }
         }
 
-        public ISetupStepViewModel CurrentStep => throw new NotImplementedException("issue 8");
+        public ISetupStepViewModel CurrentStep
+        {
+            get => _currentStep;
+            private set
+            {
+                _currentStep = value;
+                OnPropertyChanged();
+            }
+        }
 
-        public void SwitchStep(ISetupStepViewModel step) => throw new NotImplementedException("issue 8");
+        public void SwitchStep(ISetupStepViewModel step)
+        {
+            CurrentStep = step;
+        }
 
-        public void InvokeApplicationClose(WindowsError errorCode) => throw new NotImplementedException("issue 8");
+        public void InvokeApplicationClose(WindowsError errorCode)
+        {
+            _closeAction(errorCode);
+        }
     }
 }
