@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Interfaces.Core;
 using Interfaces.Core.Uefi;
@@ -19,9 +20,15 @@ namespace Core.Uefi
         public const string RstConfigVendorGuid = "{92C3C094-A1DF-43CC-A099-41D270106C76}";
 
         /// <summary>
-        /// Byte of the config variable that enables port remapping (0 or 1).
+        /// Bytes of the config variable (0 or 1): port remapping, and the switch-to-RAID request.
         /// </summary>
         private const int RemapEnableOffset = 0;
+        private const int SwitchToRaidOffset = 1;
+
+        /// <summary>
+        /// EFI_GLOBAL_VARIABLE, the vendor GUID of BootOrder and the Boot#### entries.
+        /// </summary>
+        private const string EfiGlobalVariableGuid = "{8BE4DF61-93CA-11D2-AA0D-00E098032B8C}";
 
         private const int FirmwareTypeUefi = 2;
 
@@ -34,15 +41,41 @@ namespace Core.Uefi
             get
             {
                 var data = Read(RstConfigVariableName, RstConfigVendorGuid, out _) ?? throw new Win32Exception();
-                return new RstConfig { RemapEnable = data[RemapEnableOffset] != 0 };
+                return new RstConfig { RemapEnable = data[RemapEnableOffset] != 0, SwitchToRaid = data[SwitchToRaidOffset] != 0 };
             }
             set
             {
                 // The variable is written whole: the bytes that RstConfig does not hold stay as read.
                 var data = Read(RstConfigVariableName, RstConfigVendorGuid, out var attributes) ?? throw new Win32Exception();
                 data[RemapEnableOffset] = (byte)(value.RemapEnable ? 1 : 0);
+                data[SwitchToRaidOffset] = (byte)(value.SwitchToRaid ? 1 : 0);
                 Write(RstConfigVariableName, RstConfigVendorGuid, data, attributes);
             }
+        }
+
+        public ushort[] BootOrder
+        {
+            get
+            {
+                var data = Read("BootOrder", EfiGlobalVariableGuid, out _) ?? throw new Win32Exception();
+                return Enumerable.Range(0, data.Length / 2).Select(i => BitConverter.ToUInt16(data, i * 2)).ToArray();
+            }
+            set
+            {
+                Read("BootOrder", EfiGlobalVariableGuid, out var attributes);
+                Write("BootOrder", EfiGlobalVariableGuid, value.SelectMany(BitConverter.GetBytes).ToArray(), attributes);
+            }
+        }
+
+        /// <summary>
+        /// An EFI_LOAD_OPTION holds a UINT32 and a UINT16, then the description as a
+        /// null-terminated UTF-16 string.
+        /// </summary>
+        public string GetBootEntryDescription(ushort number)
+        {
+            var data = Read($"Boot{number:X4}", EfiGlobalVariableGuid, out _) ?? throw new Win32Exception();
+            var description = System.Text.Encoding.Unicode.GetString(data, 6, data.Length - 6);
+            return description.Substring(0, description.IndexOf('\0'));
         }
 
         /// <summary>

@@ -6,5 +6,10 @@ namespace Interfaces.Core.Uefi
     public struct RstConfig
     {
         public bool RemapEnable { get; set; }
+
+        /// <summary>
+        /// Asks the firmware to switch the controller to RAID at the next boot.
+        /// </summary>
+        public bool SwitchToRaid { get; set; }
     }
 }
