@@ -182,6 +182,8 @@ namespace SetupRST.Tests
             public bool CheckIfUefiBasedSystem() => false;
             public bool CheckIfRstConfigVariablePresent() => false;
             public RstConfig RstConfig { get; set; }
+            public ushort[] BootOrder { get; set; }
+            public string GetBootEntryDescription(ushort entry) => null;
         }
     }
 }
