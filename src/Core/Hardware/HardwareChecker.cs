@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -14,17 +15,25 @@ namespace Core.Hardware
     {
         private readonly ILogger _logger;
         private readonly ICimHelper _cimHelper;
+        private readonly Lazy<Task<IEnumerable<IDevice>>> _devices;
 
         public HardwareChecker(ILogger logger, ICimHelper cimHelper)
         {
             _logger = logger;
             _cimHelper = cimHelper;
+            _devices = new Lazy<Task<IEnumerable<IDevice>>>(QueryDevices);
         }
+
+        /// <summary>
+        /// The devices are queried once per run: the log, the platform detection and every INF
+        /// check share the list.
+        /// </summary>
+        public Task<IEnumerable<IDevice>> GetDevicesAsync() => _devices.Value;
 
         /// <summary>
         /// A device without hardware IDs gets an empty list.
         /// </summary>
-        public Task<IEnumerable<IDevice>> GetDevicesAsync()
+        private Task<IEnumerable<IDevice>> QueryDevices()
         {
             return Task.Run(() =>
             {
