@@ -57,12 +57,15 @@ namespace SetupRST.Tests
 
         public void Dispose() => Directory.Delete(_root, true);
 
-        // Lower-cased controller IDs and a device whose ID only starts with the AHCI one: matching
-        // must compare whole IDs, ignoring case.
+        // As WMI reports a controller: long forms as hardware IDs, the INF's short forms only among
+        // the compatible IDs, lower-cased here; and a device whose ID only starts with the AHCI one:
+        // matching must compare whole IDs, ignoring case.
         private async Task<ISetupResult> Install(SetupConfig config, params string[] controller)
         {
-            var ids = controller.Select(id => id.ToLowerInvariant()).ToArray();
-            _machine.Devices.AddRange(new[] { ids, null, new[] { Ahci + "01" }, new[] { @"SWC\VEN_8086&HSA_COMPONENT" }, new[] { @"SWC\VEN_8086&PINNING" } });
+            var hardware = controller.Select(id => id + "&SUBSYS_72708086&REV_01").ToArray();
+            var compatible = controller.Select(id => id.ToLowerInvariant()).ToArray();
+            _machine.Devices.AddRange(new[] { (hardware, compatible), (null, null), (null, new[] { Ahci + "01" }),
+                (new[] { @"SWC\VEN_8086&HSA_COMPONENT" }, null), (new[] { @"SWC\VEN_8086&PINNING" }, null) });
             _platform.DetectPlatformConfiguration();
             return await _model.RunSetup(config);
         }
@@ -143,7 +146,7 @@ namespace SetupRST.Tests
         // a present device), the recovery image, the registry, the legacy products and UEFI.
         private class Machine : ICimHelper, INativeDriverInstaller, IDriverInjector, IRegistryApi, ILegacyUninstaller, IUefiManager
         {
-            public readonly List<string[]> Devices = new List<string[]>();
+            public readonly List<(string[] Hardware, string[] Compatible)> Devices = new List<(string[], string[])>();
             public readonly List<string> Installed = new List<string>();
             public readonly Dictionary<string, object> Values = new Dictionary<string, object>();
             public string FailingInf, RebootInf, Injected;
@@ -151,13 +154,13 @@ namespace SetupRST.Tests
             public int Cleanups;
 
             public IList<IDictionary<string, object>> Query(string wql) =>
-                Devices.Select(ids => (IDictionary<string, object>)new Dictionary<string, object> { ["DeviceID"] = "D", ["HardwareID"] = ids }).ToList();
+                Devices.Select(d => (IDictionary<string, object>)new Dictionary<string, object> { ["DeviceID"] = "D", ["HardwareID"] = d.Hardware, ["CompatibleID"] = d.Compatible }).ToList();
             public void InvokeMethod(string wql, string methodName) { }
 
             public int UpdateDriverForPlugAndPlayDevices(string hardwareId, string infPath, out bool needReboot)
             {
                 needReboot = false;
-                return Devices.Any(d => d?.Contains(hardwareId, StringComparer.OrdinalIgnoreCase) == true) ? DiInstallDriver(infPath, out needReboot) : unchecked((int)0xE000020B);
+                return Devices.Any(d => new[] { d.Hardware, d.Compatible }.Any(ids => ids?.Contains(hardwareId, StringComparer.OrdinalIgnoreCase) == true)) ? DiInstallDriver(infPath, out needReboot) : unchecked((int)0xE000020B);
             }
 
             public int DiInstallDriver(string infPath, out bool needReboot)

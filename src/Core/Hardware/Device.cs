@@ -4,7 +4,8 @@ using Interfaces.Core.Hardware;
 namespace Core.Hardware
 {
     /// <summary>
-    /// A present PnP device as WMI reports it.
+    /// A present PnP device as WMI reports it; HardwareIds holds its hardware IDs, then its
+    /// compatible IDs.
     /// </summary>
     public class Device : IDevice
     {

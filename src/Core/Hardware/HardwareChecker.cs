@@ -31,14 +31,16 @@ namespace Core.Hardware
         public Task<IEnumerable<IDevice>> GetDevicesAsync() => _devices.Value;
 
         /// <summary>
-        /// A device without hardware IDs gets an empty list.
+        /// A device's IDs are its hardware IDs, then its compatible IDs, as Windows matches an INF
+        /// against either; a list WMI leaves null counts as empty.
         /// </summary>
         private Task<IEnumerable<IDevice>> QueryDevices()
         {
             return Task.Run(() =>
             {
-                IEnumerable<IDevice> devices = _cimHelper.Query("SELECT DeviceID, HardwareID FROM Win32_PnPEntity")
-                    .Select(p => new Device((string)p["DeviceID"], (string[])p["HardwareID"] ?? new string[0]))
+                IEnumerable<IDevice> devices = _cimHelper.Query("SELECT DeviceID, HardwareID, CompatibleID FROM Win32_PnPEntity")
+                    .Select(p => new Device((string)p["DeviceID"],
+                        ((string[])p["HardwareID"] ?? new string[0]).Concat((string[])p["CompatibleID"] ?? new string[0]).ToList()))
                     .ToList();
                 _logger.Info($"Found {devices.Count()} PnP devices.");
                 return devices;

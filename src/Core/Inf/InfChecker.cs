@@ -19,7 +19,8 @@ namespace Core.Inf
         }
 
         /// <summary>
-        /// Hardware IDs are compared case-insensitively.
+        /// The INF's hardware IDs are compared with each device's hardware and compatible IDs, whole
+        /// and case-insensitively.
         /// </summary>
         public async Task<bool> CanBeInstalledAsync(IInfDocument infDocument)
         {

@@ -8,6 +8,9 @@ namespace Interfaces.Core.Hardware
     public interface IDevice
     {
         string DeviceId { get; }
+        /// <summary>
+        /// The hardware IDs, then the compatible IDs: an INF matches the device through either.
+        /// </summary>
         IEnumerable<string> HardwareIds { get; }
     }
 }
