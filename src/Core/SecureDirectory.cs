@@ -7,7 +7,7 @@ using IFileSystem = Interfaces.Core.SystemApi.IFileSystem;
 namespace Core
 {
     /// <summary>
-    /// A folder that only Administrators and SYSTEM may access (Windows ACLs).
+    /// A folder that, when setup creates it, only Administrators and SYSTEM may access (Windows ACLs).
     /// </summary>
     public class SecureDirectory : ISecureDirectory
     {
@@ -22,13 +22,17 @@ namespace Core
         }
 
         /// <summary>
-        /// Creates the folder if needed and replaces its access rules.
+        /// Creates the folder for Administrators and SYSTEM only; a folder that exists already is
+        /// used as it is, with its own access rules.
         /// </summary>
         public SecureDirectory(IFileSystem fileSystem, string path)
         {
             _fileSystem = fileSystem;
             SecurePath = path;
-            _fileSystem.Directory.CreateDirectory(path, CreateSecurity());
+            if (!_fileSystem.Directory.Exists(path))
+            {
+                _fileSystem.Directory.CreateDirectory(path, CreateSecurity());
+            }
         }
 
         public string SecurePath { get; }

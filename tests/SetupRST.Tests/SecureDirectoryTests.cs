@@ -22,5 +22,16 @@ namespace SetupRST.Tests
 
             Assert.False(fileSystem.Directory.Exists(directory.SecurePath));
         }
+
+        [Fact]
+        public void ExistingFolderKeepsItsRules()
+        {
+            var fileSystem = new MockSetupFileSystem();
+            fileSystem.Directory.CreateDirectory(@"C:\Users\Me\Desktop");
+
+            var directory = new SecureDirectory(fileSystem, @"C:\Users\Me\Desktop");
+
+            Assert.Empty(fileSystem.Directory.GetAccessControl(directory.SecurePath).GetAccessRules(true, true, typeof(SecurityIdentifier)));
+        }
     }
 }
