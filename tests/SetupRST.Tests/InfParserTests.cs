@@ -35,7 +35,7 @@ namespace SetupRST.Tests
                 "[Models.NTamd64]", "%D% = Install, PCI\\VEN_1&DEV_2, PCI\\VEN_1&CC_0104", "[Other]", "%D% = Install, PCI\\VEN_1&DEV_3",
             });
 
-            Assert.Equal(new List<string> { "PCI\\VEN_1&DEV_1", "PCI\\VEN_1&DEV_2", "PCI\\VEN_1&CC_0104" }, new InfDocument(_path).HardwareIds.ToList());
+            Assert.Equal(new List<string> { "PCI\\VEN_1&DEV_1", "PCI\\VEN_1&DEV_2", "PCI\\VEN_1&CC_0104" }, new InfDocument(_path) { Parser = new InfParser(new FileSystem()) }.HardwareIds.ToList());
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.SystemApi;
 using Interfaces.Core.Inf;
 
 namespace Core.Inf
@@ -17,8 +16,13 @@ namespace Core.Inf
         public InfDocument(string path)
         {
             Path = path;
-            _sections = new Lazy<ILookup<string, KeyValuePair<string, string[]>>>(() => new InfParser(new FileSystem()).Parse(path));
+            _sections = new Lazy<ILookup<string, KeyValuePair<string, string[]>>>(() => Parser.Parse(path));
         }
+
+        /// <summary>
+        /// The parser of the repository that serves the document; it reads the file on first use.
+        /// </summary>
+        public IInfParser Parser { get; set; }
 
         public string Name => System.IO.Path.GetFileName(Path);
         public string Path { get; }

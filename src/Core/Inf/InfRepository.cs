@@ -11,14 +11,16 @@ namespace Core.Inf
     public class InfRepository : IInfRepository
     {
         private readonly Func<string, IInfDocument> _documentFactory;
+        private readonly IInfParser _parser;
         private readonly IFileSystem _fileSystem;
 
         /// <summary>
-        /// The parser is not used here: each document parses its own file.
+        /// The documents that the factory makes are parsed through the given parser.
         /// </summary>
         public InfRepository(Func<string, IInfDocument> documentFactory, IInfParser parser, IFileSystem fileSystem)
         {
             _documentFactory = documentFactory;
+            _parser = parser;
             _fileSystem = fileSystem;
         }
 
@@ -39,6 +41,15 @@ namespace Core.Inf
             PinningComponentInfDocument = Find(driverRepository.PinningComponent, "pinning.inf");
         }
 
-        private IInfDocument Find(IDriverBundle bundle, string infName) => _documentFactory(_fileSystem.Path.Combine(bundle.Path, infName));
+        private IInfDocument Find(IDriverBundle bundle, string infName)
+        {
+            var document = _documentFactory(_fileSystem.Path.Combine(bundle.Path, infName));
+            if (document is InfDocument infDocument)
+            {
+                infDocument.Parser = _parser;
+            }
+
+            return document;
+        }
     }
 }
