@@ -221,7 +221,8 @@ namespace SetupRST
             var setupModel = _setupDependeciesRepository.SetupModel;
             // The downgrade and platform checks do not return, so when both fail the platform
             // error step is the last one set.
-            if (!await setupModel.IsMinimalVersionConditionMet(config))
+            var isVersionAllowed = await setupModel.IsMinimalVersionConditionMet(config);
+            if (!isVersionAllowed)
             {
                 _logger.Error("Downgrade to this version of RST is not possible due to incompatible newer software is already installed.");
                 router.MoveToErrorStep(new SetupException(InternalErrorCode.Setup_DowngradeNotAllowed, "Downgrade to this version of RST is not possible due to incompatible newer software is already installed."));
@@ -236,8 +237,9 @@ namespace SetupRST
             mainViewModel.IsLoadingPanelOpened = false;
 
             // Runs only after the loading panel closes, so progress is visible while the setup
-            // runs.
-            if (config.ConfiguredMode == SetupMode.RaidSwitchResult)
+            // runs, and only when neither check above moved to the error step.
+            if (config.ConfiguredMode == SetupMode.RaidSwitchResult && isVersionAllowed
+                && setupDependeciesRepository.PlatformConfiguration.IsPlatformSupported)
             {
                 await router.AfterSetup(setupModel.RunSetup(config));
             }
@@ -350,6 +352,8 @@ namespace SetupRST
         private void OnUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
             HandleException(e.Exception, true);
+            // Handled, so WPF does not rethrow it and Shutdown ends the run with the failure code.
+            e.Handled = true;
         }
 
         private void HandleSetupResult(ISetupResult result)
