@@ -23,6 +23,15 @@ namespace SetupRST
             DESKTOPHORZRES = 118
         }
 
+        /// <summary>
+        /// The native RECT: four integer edges, passed by pointer.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
+        struct RECT
+        {
+            public int Left, Top, Right, Bottom;
+        }
+
         [DllImport("gdi32.dll")]
         static extern int GetDeviceCaps(IntPtr hdc, SplashScreen.DeviceCaps nIndex);
 
@@ -30,7 +39,7 @@ namespace SetupRST
         static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int X, int Y, int cx, int cy, uint uFlags);
 
         [DllImport("user32.dll")]
-        static extern bool AdjustWindowRectExForDpi(Rect lpRect, int dwStyle, bool bMenu, int dwExStyle, UInt32 dpi);
+        static extern bool AdjustWindowRectExForDpi(ref RECT lpRect, int dwStyle, bool bMenu, int dwExStyle, UInt32 dpi);
 
         /// <summary>
         /// Compares physical with logical desktop width; at 150% scaling, 2880 physical over 1920
@@ -63,10 +72,9 @@ namespace SetupRST
             System.Drawing.Image image = System.Drawing.Image.FromStream(Assembly.GetEntryAssembly().GetManifestResourceStream(_resourceName));
             int width = image.Width;
             int height = image.Height;
-            // Integer division: 144/96 gives 1, not 1.5, so only whole scaling factors take effect
-            // here.
-            float scaled_width = dpi / 96;
-            Rect windowRect = new Rect(0, 0, width * scaled_width, height * scaled_width);
+            // 144 dpi gives 1.5.
+            float scaled_width = dpi / 96f;
+            RECT windowRect = new RECT { Right = (int)(width * scaled_width), Bottom = (int)(height * scaled_width) };
             _form = new System.Windows.Forms.Form();
             _form.MinimizeBox = false;
             _form.MaximizeBox = false;
@@ -97,9 +105,9 @@ namespace SetupRST
                 // kept behind the OS check.
                 if (Program.IsOsSupported())
                 {
-                    AdjustWindowRectExForDpi(windowRect, 0, false, 0, dpi);
-                    width = (int)windowRect.Width;
-                    height = (int)windowRect.Height;
+                    AdjustWindowRectExForDpi(ref windowRect, 0, false, 0, dpi);
+                    width = windowRect.Right - windowRect.Left;
+                    height = windowRect.Bottom - windowRect.Top;
                 }
             }
 
