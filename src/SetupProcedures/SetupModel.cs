@@ -85,9 +85,19 @@ namespace SetupRST.SetupProcedures
             Progress<int> progress = new Progress<int>();
             progress.ProgressChanged += OnProgressChanged;
 
-            // If the procedure throws, the progress handler stays attached and the setup data
-            // directory is not disposed.
-            ISetupResult result = await procedure.RunSetup(progress);
+            // If the procedure throws, the progress handler is detached and the setup data
+            // directory disposed before the exception goes on.
+            ISetupResult result;
+            try
+            {
+                result = await procedure.RunSetup(progress);
+            }
+            catch
+            {
+                progress.ProgressChanged -= OnProgressChanged;
+                _setupDataDirectory.Dispose();
+                throw;
+            }
             if (result.NeedReboot)
             {
                 _rebootPendingApi.IsRebootPending = true;
