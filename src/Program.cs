@@ -1,254 +1,296 @@
-using Core;
-using Core.CommandLine;
-using Core.Config;
-using SetupRST.Utils;
 using System;
 using System.IO;
-using System.Windows;
-using Interfaces.Core;
-using Interfaces.Logging;
-using SetupRST.Tools;
-using SetupRST.Tools.Logging;
-using Interfaces.Core.SystemApi;
-using System.Collections.Generic;
-using System.Windows.Threading;
-using System.Linq;
-using Core.CommandLine.Options;
+using System.Reflection;
 using System.Runtime.InteropServices;
-using Core.SystemApi;
+using System.Text.RegularExpressions;
+using System.Linq;
+using System.Collections.Generic;
+using System.Security;
+using System.Security.Permissions;
+using System.Security.Principal;
+using System.Windows;
+using System.Windows.Interop;
+using System.Windows.Controls;
+using System.Threading;
+using System.Windows.Threading;
 
 namespace SetupRST
 {
-    /// <summary>
-    /// Static class for console only - manages the console.
-    /// </summary>
-    static class ConsoleManager
+    class Program
     {
-        /// <summary>
-        /// ATTACH_PARENT_PROCESS attaches to the console of the process that started setup.
-        /// </summary>
-        internal const int ATTACH_PARENT_PROCESS = -1; // why -1? - https://msdn.microsoft.com/en-us/library/windows/desktop/ms681952(v=vs.85).aspx
-        internal const UInt32 WM_CHAR = 0X0102;
-        internal const int VK_RETURN = 0x0D;
-        internal const int WM_KEYDOWN = 0x100;
+        private const int LoadLibrarySearchSystem32 = 0x00000800;
+        private const int ErrorInstallAlreadyRunning = 1618;
+        private const int ErrorInstallFailure = 1603;
 
         [DllImport("kernel32.dll")]
-        static extern bool AttachConsole(int dwProcessId);
+        public static extern bool SetDefaultDllDirectories(int directoryFlags);
 
-        [DllImport("kernel32.dll", SetLastError = true)]
-        static extern bool FreeConsole();
-
-        [DllImport("kernel32.dll")]
-        static extern IntPtr GetConsoleWindow();
-
-        [DllImport("user32.dll")]
-        static extern int SendMessage(IntPtr hWnd, UInt32 msg, IntPtr wParam, IntPtr lParam);
-
-
-        /// <summary>
-        /// Attaches console to process
-        /// </summary>
-        internal static void AttachConsole()
+        [STAThread]
+        public static int Main(string[] args)
         {
-            // Fails when there is no parent console, as when started from Explorer; output then
-            // goes nowhere.
-            if (AttachConsole(ATTACH_PARENT_PROCESS))
-            {
-                Console.OutputEncoding = System.Text.Encoding.UTF8;
-                // Empty line on attach to separate from previous input
-                Console.WriteLine();
-            }
-        }
-
-
-        /// <summary>
-        /// Detaches console from process
-        /// </summary>
-        internal static void DetachConsole()
-        {
-            var cWin = GetConsoleWindow();
-            if (cWin != IntPtr.Zero)
-            {
-                // Sends Enter to the console window so the parent shell shows its prompt again
-                // after our output.
-                SendMessage(cWin, WM_CHAR, (IntPtr)VK_RETURN, IntPtr.Zero);
-            }
-            FreeConsole();
-        }
-    }
-
-
-    public static class PackageVersions
-    {
-        public static Version KitVersion = new Version("18.1.6.1039");
-        public static Version InstallerVersion = new Version("18.0.0.640");
-    }
-
-    /// <summary>
-    /// Runs in additional AppDomain started by Program.Main().
-    /// Detaches from console to not interfere with WPF.
-    /// </summary>
-    class AppProxy : MarshalByRefObject
-    {
-        /// <summary>
-        /// The archive file name is the log name plus this suffix, e.g. SetupRST.log.old.
-        /// </summary>
-        private const string defaultLogArchiveSuffix = ".old";
-        private const string defaultLogFileName = "SetupRST.log";
-
-        private IFileSystem _fileSystem;
-        private ILogger _logger;
-
-        /// <summary>
-        /// A logger is built with the default path first, so parsing errors are logged before any
-        /// log options are read.
-        /// </summary>
-        internal AppProxy()
-        {
-            var loggerConfig = GetLoggerConfig();
-            var objectDecoder = new ObjectDecoder();
-            var logEntryFormatter = new LogEntryFormatter(
-                new[] { LogOutputField.LEVEL, LogOutputField.DATE_TIME, LogOutputField.MESSAGE },
-                "yyyy/MM/dd HH:mm:ss",
-                "|");
-            _fileSystem = new FileSystem();
-
-            _logger = new Logger(loggerConfig, objectDecoder, logEntryFormatter, _fileSystem,
-                dir => new SecureDirectory(_fileSystem, dir));
-        }
-
-        internal int RunApp(string[] args)
-        {
-            _logger.Info("Start");
-            _logger.Info($"Command: {string.Join(" ", Environment.GetCommandLineArgs())}");
-            _logger.Info($"InstallerVersion: {PackageVersions.InstallerVersion} KitVersion: {PackageVersions.KitVersion}");
-
-            Config config = new Config();
-
-            CommandLineParser commandLineParser;
-            // Parse errors exit with INVALID_COMMAND_LINE before any window or App is created.
             try
             {
-                commandLineParser = new CommandLineParser(_logger, _fileSystem);
-                commandLineParser.Parse(args, config);
-                config.Validate();
-            }
-            catch (CommandLineParserException ex)
-            {
-                _logger.Error(ex);
-                LogExitMessage(WindowsError.INVALID_COMMAND_LINE);
-                return (int)WindowsError.INVALID_COMMAND_LINE;
-            }
-            catch (AggregateException ex)
-            {
-                // Handling of EULA acceptance error, when spawning app in a separate process from console.
-                // Otherwise, if not accepted in silent mode, it will fail before showing the message.
-                if (ex.InnerExceptions.OfType<CommandLineParserException>().Any(c => c.InternalErrorCode == Interfaces.Core.InternalErrorCode.Setup_Eula_Not_Accepted))
+                // Limits native DLL lookups to System32, so a library dropped beside the installer
+                // is not picked up; this must run before anything loads a native DLL.
+                SetDefaultDllDirectories(LoadLibrarySearchSystem32);
+                // The first pass runs in the default domain and only relaunches this same assembly
+                // in a new domain; everything below that line runs only inside that child domain.
+                if (AppDomain.CurrentDomain.IsDefaultAppDomain())
                 {
-                    ConsoleManager.AttachConsole();
-                    Console.WriteLine("The silent mode installation (/s) requires confirmation of End User License Agreement by providing mandatory command line option /acceptEULA.");
-                    Console.WriteLine("Please read the EULA in the GUI installer before accepting it on the command line.");
-                    ConsoleManager.DetachConsole();
+                    AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+                    // Turns off probing of the application folder, so dependencies can only come
+                    // from the Resolve handler's embedded resources.
+                    setup.DisallowApplicationBaseProbing = true;
+
+                    PermissionSet permissionSet = new PermissionSet(PermissionState.Unrestricted);
+
+                    AppDomain domain = AppDomain.CreateDomain("SetupRSTDomain", null, setup, permissionSet);
+                    // The child domain's exit code is returned unchanged as the process exit code.
+                    return domain.ExecuteAssembly(typeof(Program).Assembly.Location, args);
                 }
 
-                _logger.Error(ex);
-                LogExitMessage(WindowsError.INVALID_COMMAND_LINE);
-                return (int)WindowsError.INVALID_COMMAND_LINE;
-            }
+                // A named mutex allows only one copy; disposing it on leaving the block releases
+                // ownership even on an exception.
+                using (new Mutex(true, "SetupRST_Mutex", out bool mutexCreated))
+                {
+                    if (!mutexCreated)
+                    { 
+                        // 1618 is the standard Windows Installer code for "another installation is
+                        // already in progress".
+                        return ErrorInstallAlreadyRunning;
+                    }
 
-            // A log file path takes precedence over the directory, because GetLoggerConfig takes
-            // the directory from the file path.
-            if (!string.IsNullOrEmpty(config.LogDirPath) || !string.IsNullOrEmpty(config.LogFilePath))
+                    if (!IsSilent(args))
+                    {
+                        var splash = new SplashScreen("SetupRST.splash.png");
+                        splash.Show();
+                    }
+
+                    // Handlers are attached before AppProxy is created, so every assembly it needs
+                    // can already be served from embedded resources.
+                    AppDomain.CurrentDomain.AssemblyResolve += Resolve;
+                    AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve += Resolve;
+                    AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
+
+                    AppProxy appProxy = new AppProxy();
+                    return appProxy.RunApp(args);
+                }
+            }
+            catch (Exception e)
             {
-                var overridenLoggerConfig = GetLoggerConfig(config.LogDirPath, config.LogFilePath);
-                _logger.ChangeConfig(overridenLoggerConfig);
+                // The HResult becomes the displayed internal error code, formatted as eight hex
+                // digits (for example 0x80070005).
+                HandleFatalExceptionWithPrompt(e.HResult);
+                return ErrorInstallFailure;
             }
-
-            // Help is printed and returns before App exists, so it never starts WPF.
-            if (config.SetupMode == SetupMode.Help)
-            {
-                PrintHelpToConsole(commandLineParser.AvailableOptions);
-                _logger.Info("Help printed to console.");
-                LogExitMessage(WindowsError.SUCCESS);
-                return (int)WindowsError.SUCCESS;
-            }
-
-            var app = new App(_logger, _fileSystem, config);
-            app.InitializeComponent();
-            return app.Run();
         }
 
-        private void LogExitMessage(WindowsError windowsError)
+        /// <param name="errorCode">Managed exception's HResult</param>
+        public static void HandleFatalExceptionWithPrompt(int errorCode)
         {
-            _logger.Info($"Exit with error code: {windowsError}({(int)windowsError:D})");
+            string newLine = Environment.NewLine;
+
+            string message = $"The Intel® Rapid Storage Technology installer ran into problem.{newLine}" +
+                             $" {newLine}" +
+                             $" Internal error code: 0x{errorCode:X8} {newLine}" +
+                             $" {newLine}" +
+                             $" Visit support.example for help.";
+
+            string caption = "APPLICATION FAILED TO LAUNCH";
+
+            // The localized text is used only once a Localization.resources assembly is loaded;
+            // otherwise the built-in English text is shown, because touching the localized
+            // resources could fail in turn.
+            if (IsLocalizationLoaded())
+            {
+                message = CreateLocalizedErrorMessage(errorCode);
+                caption = CreateLocalizedErrorCaption();
+            }
+
+            MessageBox.Show(message, caption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
         }
 
-        private static void PrintHelpToConsole(IEnumerable<ICommandLineOption> availableOptions)
+        public static void HandleExceptionToConsole(int errorCode)
         {
+            // Unlike the prompt variant, this always uses the localized resources, so localization
+            // must already be loadable when it is called.
+            string errorMessage = CreateLocalizedErrorMessage(errorCode);
             ConsoleManager.AttachConsole();
-            Console.WriteLine();
-            Console.WriteLine($"Intel® Rapid Storage Technology Setup [Version: {PackageVersions.KitVersion}]");
-            Console.WriteLine("©Intel® Corporation. All rights reserved.");
-            Console.WriteLine();
-            Console.WriteLine("Help for Setup Command-Line Options:");
-            Console.WriteLine("NOTE: Setup flags are NOT case sensitive (i.e. 'a' or 'A' has the same flag value)");
-            Console.WriteLine();
-
-            // Only public options are listed; the short name is shown only when one is set.
-            foreach (ICommandLineOption op in availableOptions.Where(o => o.Public))
-            {
-                Console.Write("[ -" + op.FullName);
-                string paramsListStr = string.Empty;
-                if (op.ParamsNumber > 0)
-                {
-                    paramsListStr = string.Join(" ", op.ParamsNames.Select(n => "<" + n + ">"));
-                }
-
-                if (op.ShortName.IsNotNull())
-                {
-                    Console.WriteLine(" | -" + op.ShortName + " ] " + paramsListStr);
-                }
-                else
-                {
-                    Console.WriteLine(" ] " + paramsListStr);
-                }
-                Console.WriteLine(op.Description);
-                Console.WriteLine();
-            }
+            Console.WriteLine(string.Empty);
+            Console.Write(errorMessage);
             ConsoleManager.DetachConsole();
         }
 
-        /// <summary>
-        /// Example: "C:\\x\\my.log" gives directory "C:\\x", file "my.log" and archive
-        /// "my.log.old". An empty directory falls back to the user profile path.
-        /// </summary>
-        private ILoggerConfig GetLoggerConfig(string logsDirPath = null, string mainLogFilePath = null)
+        public static bool IsOsSupported()
         {
-            var logFileName = defaultLogFileName;
-            if (!string.IsNullOrEmpty(mainLogFilePath))
-            {
-                logsDirPath = _fileSystem.Path.GetDirectoryName(mainLogFilePath);
-                logFileName = _fileSystem.Path.GetFileName(mainLogFilePath);
-            }
-
-            if (string.IsNullOrEmpty(logsDirPath))
-            {
-                logsDirPath = GetDefaultLogPath();
-            }
-
-            return new LoggerConfig()
-            {
-                LogDirPath = logsDirPath,
-                LogFileName = logFileName,
-                ArchiveFileName = logFileName + defaultLogArchiveSuffix,
-                ArchiveAboveSize = 1048576 * 10 //10MB
-            };
+            // Windows 10 reports version 10.0; anything lower counts as unsupported.
+            var min_supported_os = new Version(10, 0);
+            return (Environment.OSVersion.Version >= min_supported_os);
         }
 
-        private static string GetDefaultLogPath()
+        private static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            return Environment.GetFolderPath(Environment.SpecialFolder.UserProfile)
-                + "\\Intel\\Logs";
+            if (e.ExceptionObject is Exception ex)
+            {
+                HandleFatalExceptionWithPrompt(ex.HResult);
+            }
+        }
+
+        private static Assembly Resolve(object sender, ResolveEventArgs args)
+        {
+            AppDomain domain = (AppDomain)sender;
+
+            // An assembly whose full name is already loaded is returned as is, so the same bytes
+            // are not loaded twice into the domain.
+            IEnumerable<Assembly> loadedAssemblies = domain.GetAssemblies().Where(a => a.FullName == args.Name);
+            if (loadedAssemblies.Any())
+            {
+                // we already loaded an assembly
+                return loadedAssemblies.FirstOrDefault();
+            }
+
+            AssemblyName assemblyNameObject = new AssemblyName(args.Name);
+
+            if (assemblyNameObject.Name == "SetupRST.resources")
+            {
+                // it's localization culture neutral assembly always present
+                return domain.GetAssemblies().FirstOrDefault();
+
+            }
+
+            string resourceName;
+            if (assemblyNameObject.Name == "Localization.resources")
+            {
+                resourceName = GetLocalizationResourcesAssemblyName(assemblyNameObject);
+            }
+            else
+            {
+                // Other libraries are expected as resources named "SetupRST.<name>.dll", for
+                // example "SetupRST.Foo.dll" for Foo.
+                resourceName = $"SetupRST.{assemblyNameObject.Name}.dll";
+            }
+
+            // An empty name yields null, which lets the runtime report the load failure.
+            if (string.IsNullOrEmpty(resourceName))
+            {
+                return null;
+            }
+
+            using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
+            {
+                if (stream == null)
+                {
+                    return null;
+                }
+
+                // A single Read call is assumed to fill the whole buffer from the resource stream.
+                byte[] assemblyRawBytes = new byte[stream.Length];
+                stream.Read(assemblyRawBytes, 0, assemblyRawBytes.Length);
+
+                return Assembly.Load(assemblyRawBytes);
+            }
+        }
+
+        /// <summary>
+        /// Order of preference: any Chinese culture maps to its parent tag, then the exact culture,
+        /// then the two-letter language, then all Norwegian variants go to "no"; everything else
+        /// falls back to "en".
+        /// </summary>
+        private static string GetLocalizationResourcesAssemblyName(AssemblyName assemblyNameObject)
+        {
+            List<string> supportedPrefixes = GetSupportedPrefixes();
+
+            string twoLetterISOLanguageName = assemblyNameObject.CultureInfo.TwoLetterISOLanguageName;
+            string culture = assemblyNameObject.CultureInfo.Name;
+            string ietf_prefix = "en";
+            if (twoLetterISOLanguageName == "zh")
+            {
+                // For Chinese the parent tag is used rather than the full culture, so regional
+                // variants share one pack.
+                ietf_prefix = assemblyNameObject.CultureInfo.Parent.IetfLanguageTag;
+            }
+            else if (supportedPrefixes.Contains(culture))
+            {
+                ietf_prefix = culture;
+            }
+            else if (supportedPrefixes.Contains(twoLetterISOLanguageName))
+            {
+                ietf_prefix = twoLetterISOLanguageName;
+            }
+            else if (twoLetterISOLanguageName == "no" || twoLetterISOLanguageName == "nb" || twoLetterISOLanguageName == "nn")
+            {
+                // Norwegian specific case
+                ietf_prefix = "no";
+            }
+
+            // For example a "de-AT" request with only "de" embedded gives
+            // "SetupRST.Localization.resources.de.dll".
+            return $"SetupRST.Localization.resources.{ietf_prefix}.dll";
+        }
+
+        private static bool IsLocalizationLoaded()
+        {
+            return AppDomain.CurrentDomain.GetAssemblies().Any(a => a.FullName.StartsWith("Localization.resources"));
+        }
+
+        private static List<string> GetSupportedPrefixes()
+        {
+            // Extract all supported cultures from embedded resources
+            Regex pattern = new Regex(@"SetupRST.Localization.resources.(.*).dll");
+            string[] resourceNames = Assembly.GetExecutingAssembly().GetManifestResourceNames();
+            List<string> supportedPrefixes = new List<string>();
+
+            foreach (string name in resourceNames)
+            {
+                Match match = pattern.Match(name);
+
+                if (match.Success)
+                {
+                    supportedPrefixes.Add(match.Groups[1].Value);
+                }
+            }
+
+            return supportedPrefixes;
+        }
+
+        private static string CreateLocalizedErrorMessage(int errorCode)
+        {
+            return string.Format(Localization.Languages.Resources.ERROR_FATAL_GENERIC, errorCode);
+        }
+
+        private static string CreateLocalizedErrorCaption()
+        {
+            return Localization.Languages.Resources.APP_FAILED_CAPTION;
+        }
+
+        /// <summary>
+        /// Determines if there any run parameters for the program that indicate it is to be launched silently
+        /// </summary>
+        /// <param name="args">The commnad line arguments for the program</param>
+        /// <returns> True if any silent run parameters are found, false if not</returns>
+        private static bool IsSilent(string[] args)
+        {
+            bool silentMode = args.Any(x =>
+            {
+                if (!String.IsNullOrEmpty(x)
+                    && x.Length >= 2
+                    && (x[0] == '-' || x[0] == '/'))
+                {
+                    string option = x.ToLower();
+                    // A leading "--" strips two characters and a single "-" or "/" strips one, so
+                    // "--silent", "-s" and "/?" all match.
+                    option = (x[0] == '-' && x[1] == '-') ? option.Remove(0, 2) : option.Remove(0, 1);
+                    // Help requests also count as silent, so the splash does not appear before
+                    // help output.
+                    return option == "s"
+                        || option == "silent"
+                        || option == "help"
+                        || option == "?";
+                }
+
+                return false;
+            });
+            return silentMode;
         }
     }
 }
