@@ -274,7 +274,7 @@ namespace SetupRST.DependencyInjection
 					IsUiInstallationScheduled = !config.OnlyDriver,
 					SafeModeReturnCode = config.SafeModeInstReturnCode,
 					SafeModeTempDirectory = config.SafeModeInstDir,
-					NativeLaucherPath = config.NativeLauncherPath
+					NativeLauncherPath = config.NativeLauncherPath
 				};
 			});
 

@@ -51,7 +51,7 @@ namespace SetupRST.DependencyInjection
                 case SetupMode.RaidSwitch:
                     _raidSwitch.WillInstallHsa = args.IsUiInstallationScheduled;
                     _raidSwitch.WillInstallPinning = args.IsUiInstallationScheduled;
-                    _raidSwitch.NativeLaucherPath = args.NativeLaucherPath;
+                    _raidSwitch.NativeLauncherPath = args.NativeLauncherPath;
                     return _raidSwitch;
 
                 case SetupMode.RaidSwitchResult:

@@ -7,7 +7,7 @@ namespace Interfaces
         SetupMode ConfiguredMode { get; set; }
         bool IsBaseDriverInstallationScheduled { get; }
         bool IsUiInstallationScheduled { get; }
-        string NativeLaucherPath { get; }
+        string NativeLauncherPath { get; }
         uint SafeModeReturnCode { get; }
         ISecureDirectory SafeModeTempDirectory { get; }
         string ExtractDriversRootPath { get; }

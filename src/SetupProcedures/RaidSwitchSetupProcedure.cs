@@ -47,7 +47,7 @@ namespace SetupRST.SetupProcedures
 
         public bool WillInstallPinning { get; set; }
 
-        public string NativeLaucherPath { get; set; }
+        public string NativeLauncherPath { get; set; }
 
         /// <summary>
         /// Order matters: platform checks and boot-order repair run before anything is extracted,
@@ -203,9 +203,9 @@ namespace SetupRST.SetupProcedures
         /// </summary>
         private void RaidSafeModeInstallationAndSwitch(ISecureDirectory dir, string relRaidDrvPath)
         {
-            string launcherPath = string.IsNullOrEmpty(NativeLaucherPath)
+            string launcherPath = string.IsNullOrEmpty(NativeLauncherPath)
                 ? Assembly.GetEntryAssembly().CodeBase
-                : NativeLaucherPath;
+                : NativeLauncherPath;
             // The installer is registered and safe boot is set before the RAID switch is
             // requested, so the controller change only takes effect together with the safe-mode
             // install.

@@ -20,6 +20,6 @@ namespace SetupRST.SetupProcedures
         public bool IsBaseDriverInstallationScheduled { get; set; } = true;
 
         public string ExtractDriversRootPath { get; set; }
-        public string NativeLaucherPath { get; set; }
+        public string NativeLauncherPath { get; set; }
     }
 }

@@ -38,7 +38,7 @@ namespace SetupRST.Tests
         public bool WillInstallHsa { get; set; }
         public bool WillInstallPinning { get; set; }
         public string DestinationRootDirectory { get; set; }
-        public string NativeLaucherPath { get; set; }
+        public string NativeLauncherPath { get; set; }
         public WindowsError SafeModeReturnCode { get; set; }
         public ISecureDirectory SafeModeTmpDirectory { get; set; }
 

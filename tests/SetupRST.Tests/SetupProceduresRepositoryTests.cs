@@ -38,7 +38,7 @@ namespace SetupRST.Tests
                 _ => _raidSwitch
             };
 
-            var procedure = _repository.Create(new SetupConfig { ConfiguredMode = mode, IsUiInstallationScheduled = true, NativeLaucherPath = "launcher" });
+            var procedure = _repository.Create(new SetupConfig { ConfiguredMode = mode, IsUiInstallationScheduled = true, NativeLauncherPath = "launcher" });
 
             Assert.Same(expected, procedure);
             Assert.True(expected.WillInstallHsa);
@@ -75,11 +75,11 @@ namespace SetupRST.Tests
         {
             var directory = new FakeSecureDirectory();
 
-            _repository.Create(new SetupConfig { ConfiguredMode = SetupMode.RaidSwitch, NativeLaucherPath = "launcher.exe" });
+            _repository.Create(new SetupConfig { ConfiguredMode = SetupMode.RaidSwitch, NativeLauncherPath = "launcher.exe" });
             var finalize = _repository.Create(new SetupConfig { ConfiguredMode = SetupMode.RaidSwitchResult, SafeModeReturnCode = 3010, SafeModeTempDirectory = directory });
             var extract = _repository.Create(new SetupConfig { ConfiguredMode = SetupMode.ExtractDrivers, ExtractDriversRootPath = "out" });
 
-            Assert.Equal("launcher.exe", _raidSwitch.NativeLaucherPath);
+            Assert.Equal("launcher.exe", _raidSwitch.NativeLauncherPath);
             Assert.Same(_finalize, finalize);
             Assert.Equal(WindowsError.SUCCESS_REBOOT_REQUIRED, _finalize.SafeModeReturnCode);
             Assert.Same(directory, _finalize.SafeModeTmpDirectory);

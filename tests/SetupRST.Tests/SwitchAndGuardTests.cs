@@ -96,7 +96,7 @@ namespace SetupRST.Tests
         private Task<ISetupResult> Switch(IRaidSwitch raidSwitch)
         {
             var procedure = new RaidSwitchSetupProcedure(_log, _machine, _machine, _machine, raidSwitch, () => _directory);
-            var config = new SetupConfig { ConfiguredMode = SetupMode.RaidSwitch, NativeLaucherPath = "setup" };
+            var config = new SetupConfig { ConfiguredMode = SetupMode.RaidSwitch, NativeLauncherPath = "setup" };
             return new SetupProceduresRepository(_any, _any, _any, _any, _any, procedure, _any).Create(config).RunSetup(null);
         }
 

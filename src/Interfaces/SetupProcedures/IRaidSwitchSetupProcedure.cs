@@ -4,6 +4,6 @@ namespace Interfaces.SetupProcedures
     {
         bool WillInstallHsa { get; set; }
         bool WillInstallPinning { get; set; }
-        string NativeLaucherPath { get; set; }
+        string NativeLauncherPath { get; set; }
     }
 }
