@@ -33,7 +33,7 @@ namespace SetupRST
         }
 
         [DllImport("gdi32.dll")]
-        static extern int GetDeviceCaps(IntPtr hdc, SplashScreen.DeviceCaps nIndex);
+        static extern int GetDeviceCaps(IntPtr hdc, DeviceCaps nIndex);
 
         [DllImport("user32.dll")]
         static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int X, int Y, int cx, int cy, uint uFlags);
@@ -73,8 +73,8 @@ namespace SetupRST
             int width = image.Width;
             int height = image.Height;
             // 144 dpi gives 1.5.
-            float scaled_width = dpi / 96f;
-            RECT windowRect = new RECT { Right = (int)(width * scaled_width), Bottom = (int)(height * scaled_width) };
+            float scale = dpi / 96f;
+            RECT windowRect = new RECT { Right = (int)(width * scale), Bottom = (int)(height * scale) };
             _form = new System.Windows.Forms.Form();
             _form.MinimizeBox = false;
             _form.MaximizeBox = false;
@@ -94,10 +94,10 @@ namespace SetupRST
             this);
 
             var screen = Screen.PrimaryScreen.Bounds;
-            var myItem = _form.Bounds;
+            var formBounds = _form.Bounds;
             // Centred on the primary screen using the unscaled form size, then raised by 10
             // pixels.
-            System.Drawing.Point newLocation = new System.Drawing.Point((screen.Width / 2) - (myItem.Width / 2), (screen.Height / 2) - (myItem.Height / 2) - 10);
+            System.Drawing.Point newLocation = new System.Drawing.Point((screen.Width / 2) - (formBounds.Width / 2), (screen.Height / 2) - (formBounds.Height / 2) - 10);
 
             if (dpi >= 96)
             {
