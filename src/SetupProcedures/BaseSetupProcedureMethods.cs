@@ -58,12 +58,12 @@ namespace SetupRST.SetupProcedures
             }
             catch (Core.SetupException ex)
             {
-                _logger.Error(ex, $"Driver installation failed");
+                _logger.Error(ex, "Driver installation failed");
                 return new SetupResult(isSuccessful: false, needReboot: false, errors: ex.InternalErrorCode);
             }
             catch (Exception ex)
             {
-                _logger.Error(ex, $"Driver installation failed");
+                _logger.Error(ex, "Driver installation failed");
                 return new SetupResult(isSuccessful: false, needReboot: false,
                     errors: InternalErrorCode.Setup_InstallationFailed);
             }
@@ -79,10 +79,9 @@ namespace SetupRST.SetupProcedures
             {
                 progress.Report(10);
                 _logger.Info($"Starting driver installation: {infDocument.Name}");
-                var _needReboot = await _driverInstaller.InstallDriverAsync(infDocument, forceOnDevice);
                 // Only the installer's answer sets the reboot flag; a skipped install returns
                 // false.
-                needReboot = _needReboot;
+                needReboot = await _driverInstaller.InstallDriverAsync(infDocument, forceOnDevice);
                 _logger.Info($"Successful driver installation. Reboot needed: {needReboot}");
             }
             // Progress reaches 100 on both paths, so a skipped install still completes the bar.
@@ -215,14 +214,14 @@ namespace SetupRST.SetupProcedures
         {
             return Task.Run(() =>
             {
-                const string componentRegistryPath01 = @"SOFTWARE\Torritix\MUP\Intel\RstDriverVersion";
-                const string componentRegistryPath02 = @"SOFTWARE\Torritix\MUP\Intel\RstDriverName";
+                const string driverVersionRegistryPath = @"SOFTWARE\Torritix\MUP\Intel\RstDriverVersion";
+                const string driverNameRegistryPath = @"SOFTWARE\Torritix\MUP\Intel\RstDriverName";
                 // Both the MUP version and the IRST version come from the same kit version, so
                 // they stay in step.
                 var version = PackageVersions.KitVersion.ToString();
                 // A null value name writes the key's default value.
-                _registryApi.SetValue(RegistryRootKeyName.LocalMachine, componentRegistryPath01, null, version, RegistryApiValueKind.String);
-                _registryApi.SetValue(RegistryRootKeyName.LocalMachine, componentRegistryPath02, null, "Intel(R) RST Storage Drivers", RegistryApiValueKind.String);
+                _registryApi.SetValue(RegistryRootKeyName.LocalMachine, driverVersionRegistryPath, null, version, RegistryApiValueKind.String);
+                _registryApi.SetValue(RegistryRootKeyName.LocalMachine, driverNameRegistryPath, null, "Intel(R) RST Storage Drivers", RegistryApiValueKind.String);
             });
         }
 
