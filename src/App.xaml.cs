@@ -76,7 +76,7 @@ namespace SetupRST
                 {
                     if (!Program.IsOsSupported())
                     {
-                        _logger.Error($"Not supported version of Windows detected (Windows 10 required). Shutting down.");
+                        _logger.Error("Not supported version of Windows detected (Windows 10 required). Shutting down.");
                         throw new SetupException(InternalErrorCode.Setup_OsNotSupported, "This software requires Windows 10.");
                     }
 
@@ -295,7 +295,7 @@ namespace SetupRST
             {
                 var allDevices = await hardwareChecker.GetDevicesAsync();
 
-                _logger.Info($"{string.Join(" | ", allDevices)}");
+                _logger.Info(string.Join(" | ", allDevices));
 
                 // Logs only devices from PCI vendor 8086 as a separate list.
                 var intelDevices = allDevices.Select(d => d.DeviceId).Where(id => id.StartsWith(@"PCI\VEN_8086"));
@@ -368,7 +368,7 @@ namespace SetupRST
             }
             catch
             {
-                Program.HandleExceptionToConsole((int) 0);
+                Program.HandleExceptionToConsole(0);
             }
         }
     }

@@ -234,8 +234,7 @@ namespace SetupRST.DependencyInjection
 
 			_baseSetupProcedureMethods = new Lazy<IBaseSetupProcedureMethods>(() =>
 			{
-				return new SetupRST.SetupProcedures.
-					BaseSetupProcedureMethods(Logger, FileSystem, InfChecker, DriverInstaller, DriverInjector, _regApi.Value);
+				return new BaseSetupProcedureMethods(Logger, FileSystem, InfChecker, DriverInstaller, DriverInjector, _regApi.Value);
 			});
 
 			// These two guards are local Lazies that only the aggregate can reach. Each is built

@@ -39,8 +39,7 @@ namespace SetupRST.SetupProcedures
             List<InternalErrorCode> errors = new List<InternalErrorCode>();
             IInfDocument infDoc = _infRepository.VmdInfDocument;
 
-            ISetupResult result;
-            result = await _baseMethods.TryInstallDriver(infDoc, progress.Get(0, 10), true, true);
+            ISetupResult result = await _baseMethods.TryInstallDriver(infDoc, progress.Get(0, 10), true, true);
             if (!result.IsSuccessful)
             {
                 return result;

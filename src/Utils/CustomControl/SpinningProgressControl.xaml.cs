@@ -31,7 +31,7 @@ namespace SetupRST.Utils.CustomControl
             // Progress counts in percent: 42 becomes 0.42 and is shown as "42 %" in the current
             // culture's format; null clears the text.
             spinningProgressControl.ProgressString = spinningProgressControl.Progress == null
-                    ? (string)null
+                    ? null
                     : (spinningProgressControl.Progress.Value / 100d).ToString("P0");
         }
         public string ProgressString
@@ -87,7 +87,7 @@ namespace SetupRST.Utils.CustomControl
                     Width = 2 * CircleRadius,
                     Height = 2 * CircleRadius,
                     Fill = this.Color,
-                    Opacity = (double)i / (double)this.CircleCount
+                    Opacity = (double)i / this.CircleCount
                 };
 
                 // Dots are spread evenly: with 10 dots each step is 36 degrees.
